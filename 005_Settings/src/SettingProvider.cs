@@ -156,7 +156,7 @@ namespace Settings
             {
                 // Only a result other than Unknown is kept; Unknown is queried again on each
                 // access.
-                if (m_OSVersion == OSVersion.Unknown)
+                if (m_OSVersion == OSVersion.UNKNOWN)
                 {
                     m_OSVersion = OSVersionInfo.GetOSVersion();
                 }

@@ -51,7 +51,7 @@ namespace Utilities.ExtendedClasses
 
             OnPropertyChanged(new PropertyChangedEventArgs("Count"));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, range, index));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, range.ToList(), index));
         }
 
         public void ReplaceAll(IEnumerable<T> range)
@@ -82,7 +82,7 @@ namespace Utilities.ExtendedClasses
                 Items.Insert(currentIndex++, item);
             }
 
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, range, oldItems, index));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, range.ToList(), oldItems, index));
         }
 
         public void InsertRange(int index, IEnumerable<T> range)
@@ -94,7 +94,7 @@ namespace Utilities.ExtendedClasses
 
             OnPropertyChanged(new PropertyChangedEventArgs("Count"));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, range, index));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, range.ToList(), index));
         }
     }
 }

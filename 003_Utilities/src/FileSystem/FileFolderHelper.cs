@@ -278,10 +278,8 @@ namespace Utilities.FileSystem
             errorMessage = string.Empty;
             try
             {
-                // A null searchPattern reaches Directory.GetFiles directly. That throws
-                // ArgumentNullException, which the catch-all below turns into false with an empty
-                // array. Callers that pass no pattern always get false.
-                files = Directory.GetFiles(directory, searchPattern);
+                // With no searchPattern every file is listed, as for the directories.
+                files = Directory.GetFiles(directory, searchPattern ?? "*");
                 if (sortFiles)
                     files = files.OrderBy(f => f, new StringCompareNumerical()).ToArray();
                 return true;

@@ -93,7 +93,7 @@ namespace Utilities.FileSystem
 
         private static SafeFileHandle GetWriteHandleForLongPaths(string destination, FileOptions fileOptions, bool hashing, bool append = false)
         {
-            var mode = append ? (uint)DeviceHelper.EFileCreation.OpenExisting : (uint)DeviceHelper.EFileCreation.CreateNew;
+            var mode = append ? (uint)DeviceHelper.EFileCreation.OpenExisting : (uint)DeviceHelper.EFileCreation.New;
             var access = hashing ? 0x80000000 | 0x40000000 : 0x40000000;
             var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + destination, (DeviceHelper.EFileAccess)access, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)mode, DeviceHelper.EFileAttributes.None, IntPtr.Zero), true);
             int errorCode = Marshal.GetLastWin32Error();

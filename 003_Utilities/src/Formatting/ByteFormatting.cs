@@ -34,7 +34,8 @@ namespace Utilities.Formatting
             }
             else if (bytes >= 0) // bytes
             {
-                form = FormatWithoutRounding(bytes, "B");
+                // Whole bytes are not cut, so 1000 keeps its four digits.
+                form = bytes.ToString(CultureInfo.CurrentUICulture) + " B";
             }
 
             return form;

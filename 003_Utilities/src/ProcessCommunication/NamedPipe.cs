@@ -228,12 +228,19 @@ namespace Utilities.ProcessCommunication
         }
 
         /// <summary>
-        /// If the pipe was closed, EndWaitForConnection throws on the callback thread before Set
-        /// runs. Stop sets the event itself for that reason.
+        /// If Stop closed the pipe, EndWaitForConnection throws; that is caught here, since an
+        /// exception on the callback thread would end the process. Stop sets the event itself.
         /// </summary>
         private void WaitForConnectionAsyncCallback(IAsyncResult result)
         {
-            m_PipeServer.EndWaitForConnection(result);
+            try
+            {
+                m_PipeServer.EndWaitForConnection(result);
+            }
+            catch (Exception exception)
+            {
+                m_Logger.Debug("Waiting for a connection ended on NamedPipe: " + exception.Message);
+            }
             m_ConnectionWaitHandle.Set();
         }
 

@@ -159,13 +159,13 @@ namespace Utilities.Volumes
         private static IntPtr CreateDeviceHandle(string driveLetter, DeviceHelper.EFileAccess fileAccess)
         {
             // Opens the volume through the device namespace, for example "\\.\E:".
-            IntPtr hVolume = DeviceHelper.CreateFile(driveLetter: @"\\.\" + driveLetter,
-                                                         dwDesiredAccess: fileAccess,
-                                                         dwShareMode: DeviceHelper.EFileShare.Read | DeviceHelper.EFileShare.Write,
-                                                         lpSecurityAttributes: IntPtr.Zero,
-                                                         dwCreationDistribution: DeviceHelper.EFileCreation.OpenExisting,
-                                                         dwFlagsAndAttributes: DeviceHelper.EFileAttributes.None,
-                                                         hTemplateFile: IntPtr.Zero);
+            IntPtr hVolume = DeviceHelper.CreateFile(@"\\.\" + driveLetter,
+                                                         fileAccess,
+                                                         DeviceHelper.EFileShare.Read | DeviceHelper.EFileShare.Write,
+                                                         IntPtr.Zero,
+                                                         DeviceHelper.EFileCreation.OpenExisting,
+                                                         DeviceHelper.EFileAttributes.None,
+                                                         IntPtr.Zero);
 
             // The error is read at once, before the logger call can change the last Win32 error.
             int LastError = Marshal.GetLastWin32Error();
