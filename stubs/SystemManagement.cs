@@ -133,9 +133,13 @@ namespace System.Management
         }
 
         /// <summary>
-        /// Never raised: no management service reports events here.
+        /// Never raised: no management service reports events here, so no handler is kept.
         /// </summary>
-        public event EventArrivedEventHandler EventArrived;
+        public event EventArrivedEventHandler EventArrived
+        {
+            add { }
+            remove { }
+        }
 
         /// <summary>
         /// There is nothing to subscribe to, so starting and stopping change nothing.
@@ -151,7 +155,6 @@ namespace System.Management
         public void Dispose()
         {
             Stop();
-            EventArrived = null;
         }
     }
 }

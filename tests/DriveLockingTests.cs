@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using DriveLocking;
 using Xunit;
 
@@ -8,12 +9,12 @@ namespace Tests
     {
         private static readonly DriveLockingProvider Provider = DriveLockingProvider.Instance;
 
-        private static void WithLockableVolume(Action action)
+        private static async Task WithLockableVolume(Func<Task> action)
         {
             Provider.LockableVolumes.Add(new Tuple<string, string>(@"E:\", "Projects"));
             try
             {
-                action();
+                await action();
             }
             finally
             {
@@ -32,26 +33,26 @@ namespace Tests
         }
 
         [Fact]
-        public void StartLockingAnswersNoneWithoutVolumesAndSuccessWithOne()
+        public async Task StartLockingAnswersNoneWithoutVolumesAndSuccessWithOne()
         {
-            Assert.Equal(LockingResult.NONE, Provider.StartLocking().Result);
+            Assert.Equal(LockingResult.NONE, await Provider.StartLocking());
 
-            WithLockableVolume(() =>
+            await WithLockableVolume(async () =>
             {
-                Assert.Equal(LockingResult.SUCCESS, Provider.StartLocking().Result);
+                Assert.Equal(LockingResult.SUCCESS, await Provider.StartLocking());
                 // Already started counts as success.
-                Assert.Equal(LockingResult.SUCCESS, Provider.StartLocking().Result);
+                Assert.Equal(LockingResult.SUCCESS, await Provider.StartLocking());
             });
         }
 
         [Fact]
-        public void StopLockingAnswersSuccessAfterAStartAndErrorWhenNothingRuns()
+        public async Task StopLockingAnswersSuccessAfterAStartAndErrorWhenNothingRuns()
         {
             Assert.Equal(LockingResult.ERROR, Provider.StopLocking());
 
-            WithLockableVolume(() =>
+            await WithLockableVolume(async () =>
             {
-                Provider.StartLocking().Wait();
+                await Provider.StartLocking();
 
                 Assert.Equal(LockingResult.SUCCESS, Provider.StopLocking());
                 Assert.Equal(LockingResult.ERROR, Provider.StopLocking());

@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Utilities.Comparers;
 using Utilities.ExtendedClasses;
@@ -334,18 +335,18 @@ namespace Tests
         // U13
 
         [Fact]
-        public void GetRequestsAndPostContentCarryTheirParameters()
+        public async Task GetRequestsAndPostContentCarryTheirParameters()
         {
             Assert.Equal("http://host/path?a=1&b=x+y", HttpHelper.BuildGetRequest("http://host:8080/path", true, true, "a", "1", "b", "x y"));
             Assert.Equal("http://host:8080/path?a=1", HttpHelper.BuildGetRequest("http://host:8080/path", false, false, "a", "1"));
             Assert.Equal("http://host/path", HttpHelper.BuildGetRequest("http://host/path", false, true, "a"));
-            Assert.Equal("a=1&b=x+y", HttpHelper.BuildPostContent("a", "1", "b", "x y").ReadAsStringAsync().Result);
+            Assert.Equal("a=1&b=x+y", await HttpHelper.BuildPostContent("a", "1", "b", "x y").ReadAsStringAsync());
             Assert.Equal("2", HttpHelper.GetUrlParameter("http://host/path?a=1&b=2", "b"));
             Assert.Equal(string.Empty, HttpHelper.GetUrlParameter("not a url", "b"));
         }
 
         [Fact]
-        public void PatchAsyncSendsAPatchRequest()
+        public async Task PatchAsyncSendsAPatchRequest()
         {
             var tcpListener = new TcpListener(IPAddress.Loopback, 0);
             tcpListener.Start();
@@ -361,15 +362,15 @@ namespace Tests
 
                 var responseTask = client.PatchAsync($"http://127.0.0.1:{port}/item", new StringContent("name=new"));
 
-                Assert.True(contextTask.Wait(10000));
-                var context = contextTask.Result;
+                Assert.Same(contextTask, await Task.WhenAny(contextTask, Task.Delay(10000)));
+                var context = await contextTask;
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                 context.Response.StatusCode = 204;
                 context.Response.Close();
 
                 Assert.Equal("PATCH", context.Request.HttpMethod);
                 Assert.Equal("name=new", body);
-                Assert.Equal(HttpStatusCode.NoContent, responseTask.Result.StatusCode);
+                Assert.Equal(HttpStatusCode.NoContent, (await responseTask).StatusCode);
             }
         }
 
@@ -426,7 +427,7 @@ namespace Tests
         // U17
 
         [Fact]
-        public void NamedPipePassesValuesBetweenProcesses()
+        public async Task NamedPipePassesValuesBetweenProcesses()
         {
             string pipeName = "UtilitiesTests" + Guid.NewGuid().ToString("N");
             string received = null;
@@ -447,10 +448,10 @@ namespace Tests
 
             Assert.Equal("first", received);
 
-            var recieveTask = System.Threading.Tasks.Task.Run(() => NamedPipe<string>.Recieve(pipeName));
+            var recieveTask = Task.Run(() => NamedPipe<string>.Recieve(pipeName));
             NamedPipe<string>.Send(pipeName, "second");
 
-            Assert.Equal("second", recieveTask.Result);
+            Assert.Equal("second", await recieveTask);
         }
     }
 }
