@@ -3,7 +3,6 @@
 // the parts call: watchers raise no events, searchers find no instances, and a ManagementObject
 // bound to a path answers as WMI does for an instance that is not found.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace System.Management
 {
@@ -41,9 +40,8 @@ namespace System.Management
 
     public class PropertyData
     {
-        internal PropertyData(object value)
+        internal PropertyData()
         {
-            Value = value;
         }
 
         public object Value { get; }
@@ -51,67 +49,54 @@ namespace System.Management
 
     public class PropertyDataCollection
     {
-        private readonly Dictionary<string, object> m_Values;
-
-        internal PropertyDataCollection(Dictionary<string, object> values)
+        internal PropertyDataCollection()
         {
-            m_Values = values;
         }
 
-        public PropertyData this[string propertyName]
-        {
-            get
-            {
-                if (!m_Values.TryGetValue(propertyName, out var value))
-                    throw new ManagementException("Not found");
-
-                return new PropertyData(value);
-            }
-        }
+        /// <summary>
+        /// No instance exists behind any object here, so every property answers as WMI does for
+        /// an instance that is not found.
+        /// </summary>
+        public PropertyData this[string propertyName] => throw new ManagementException("Not found");
     }
 
     public class ManagementBaseObject
     {
-        private readonly Dictionary<string, object> m_Values;
-
-        internal ManagementBaseObject(string className, Dictionary<string, object> values)
+        internal ManagementBaseObject(ManagementPath classPath)
         {
-            ClassPath = new ManagementPath(className);
-            m_Values = values;
+            ClassPath = classPath;
         }
 
         public ManagementPath ClassPath { get; }
 
-        public virtual PropertyDataCollection Properties => new PropertyDataCollection(m_Values);
+        public PropertyDataCollection Properties { get; } = new PropertyDataCollection();
 
         public object this[string propertyName] => Properties[propertyName].Value;
     }
 
     public class ManagementObject : ManagementBaseObject
     {
-        public ManagementObject(string path) : base(path, new Dictionary<string, object>())
+        public ManagementObject(string path) : base(new ManagementPath(path))
         {
-            Path = new ManagementPath(path);
+            Path = ClassPath;
         }
 
         public ManagementPath Path { get; }
-
-        /// <summary>
-        /// There is no instance behind the path, so reading it fails as WMI's does.
-        /// </summary>
-        public override PropertyDataCollection Properties => throw new ManagementException("Not found");
     }
 
     public class ManagementObjectCollection : IEnumerable
     {
-        private readonly List<ManagementBaseObject> m_Objects;
-
-        internal ManagementObjectCollection(List<ManagementBaseObject> objects)
+        internal ManagementObjectCollection()
         {
-            m_Objects = objects;
         }
 
-        public IEnumerator GetEnumerator() => m_Objects.GetEnumerator();
+        /// <summary>
+        /// No management service runs here, so no query finds an instance.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            yield break;
+        }
     }
 
     public class ManagementObjectSearcher
@@ -120,10 +105,7 @@ namespace System.Management
         {
         }
 
-        /// <summary>
-        /// No management service runs here, so no query finds an instance.
-        /// </summary>
-        public ManagementObjectCollection Get() => new ManagementObjectCollection(new List<ManagementBaseObject>());
+        public ManagementObjectCollection Get() => new ManagementObjectCollection();
     }
 
     public class ManagementEventWatcher : IDisposable
