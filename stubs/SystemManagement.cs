@@ -3,6 +3,7 @@
 // the parts call: watchers raise no events, searchers find no instances, and a ManagementObject
 // bound to a path answers as WMI does for an instance that is not found.
 using System.Collections;
+using System.ComponentModel;
 
 namespace System.Management
 {
@@ -60,7 +61,7 @@ namespace System.Management
         public PropertyData this[string propertyName] => throw new ManagementException("Not found");
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : Component
     {
         internal ManagementBaseObject(ManagementPath classPath)
         {
@@ -84,7 +85,7 @@ namespace System.Management
         public ManagementPath Path { get; }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         internal ManagementObjectCollection()
         {
@@ -97,9 +98,13 @@ namespace System.Management
         {
             yield break;
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : Component
     {
         public ManagementObjectSearcher(string queryString)
         {

@@ -340,6 +340,7 @@ namespace Tests
             Assert.Equal("http://host/path?a=1&b=x+y", HttpHelper.BuildGetRequest("http://host:8080/path", true, true, "a", "1", "b", "x y"));
             Assert.Equal("http://host:8080/path?a=1", HttpHelper.BuildGetRequest("http://host:8080/path", false, false, "a", "1"));
             Assert.Equal("http://host/path", HttpHelper.BuildGetRequest("http://host/path", false, true, "a"));
+            Assert.Equal("http://host/path?a=1&b=2", HttpHelper.BuildGetRequest("http://host/path?a=1", false, false, "b", "2"));
             Assert.Equal("a=1&b=x+y", await HttpHelper.BuildPostContent("a", "1", "b", "x y").ReadAsStringAsync());
             Assert.Equal("2", HttpHelper.GetUrlParameter("http://host/path?a=1&b=2", "b"));
             Assert.Equal(string.Empty, HttpHelper.GetUrlParameter("not a url", "b"));

@@ -70,6 +70,9 @@ namespace DriveLocking
             StartDriveDetectorThread();
         }
 
+        // Drive events arrive on WMI threads while a scan may run on the thread pool, so the lists
+        // are changed by one thread at a time.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void AddLucidOrNetworkMount(string driveLetter, string volumeLabel, DriveType driveType)
         {
             // The disk model or volume serial marks a virtual storage volume. These are lockable
@@ -118,6 +121,7 @@ namespace DriveLocking
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void M_DriveDetectorThread_DriveRemoved(object sender, string driveLetter)
         {
             // Matched by root. If nothing matches, Remove gets null and the list stays unchanged.

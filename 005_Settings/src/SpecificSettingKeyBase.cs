@@ -13,12 +13,12 @@ namespace Settings
     {
         /// <summary>
         /// These members hide rather than override the base ones, so inherited helpers such as
-        /// GetRegistryValue keep the flat layout. Conversion failures are not caught here, and an
-        /// absent subkey yields null, which throws for bool or int.
+        /// GetRegistryValue keep the flat layout. Conversion failures are not caught here; an
+        /// absent subkey, which Registry.GetValue reads as null, yields the default.
         /// </summary>
         protected T GetRegistryValueSpecialization<T>(T defaultValue, string specialization)
         {
-            return (T)Convert.ChangeType(Registry.GetValue(RegistryKey + @"\" + SettingName, specialization, defaultValue), typeof(T));
+            return (T)Convert.ChangeType(Registry.GetValue(RegistryKey + @"\" + SettingName, specialization, defaultValue) ?? defaultValue, typeof(T));
         }
 
         protected bool RegistryKeyExists(string specialization)

@@ -53,7 +53,7 @@ namespace Utilities.FileSystem
 
             var fileShare = FileShare.None;
             // With hashing the written data is read back, so the sequential-scan hint is left out.
-            FileOptions fileOptions = (flushImmediately ? FileOptions.WriteThrough : 0) | (cache ? 0 : m_FileFlagNoBuffering) | (asyncIO ? FileOptions.Asynchronous : 0) | (hashing ? 0 : FileOptions.SequentialScan);
+            FileOptions fileOptions = (flushImmediately ? FileOptions.WriteThrough : 0) | (cache ? 0 : m_FileFlagNoBuffering) | (useAsync ? FileOptions.Asynchronous : 0) | (hashing ? 0 : FileOptions.SequentialScan);
             // Hashing needs read access on the destination as well.
             FileAccess fileAccess = hashing ? FileAccess.ReadWrite : FileAccess.Write;
             FileMode fileMode = append ? FileMode.Open : FileMode.Create;
@@ -61,7 +61,7 @@ namespace Utilities.FileSystem
             if (destination.Length > 248)
             {
                 var handle = GetWriteHandleForLongPaths(destination, fileOptions, hashing, append);
-                return new FileStream(handle, fileAccess, bufferSize);
+                return new FileStream(handle, fileAccess, bufferSize, useAsync);
             }
 
             return new FileStream(destination, fileMode, fileAccess, fileShare, bufferSize, fileOptions);
@@ -71,7 +71,7 @@ namespace Utilities.FileSystem
         {
             if(fileName.Length > 248)
             {
-                var handle = GetGeneralHandleForLongPaths(fileName, fileMode);
+                var handle = GetGeneralHandleForLongPaths(fileName, fileMode, fileAccess);
                 return new FileStream(handle, fileAccess);
             }
 
@@ -93,9 +93,9 @@ namespace Utilities.FileSystem
 
         private static SafeFileHandle GetWriteHandleForLongPaths(string destination, FileOptions fileOptions, bool hashing, bool append = false)
         {
-            var mode = append ? (uint)DeviceHelper.EFileCreation.OpenExisting : (uint)DeviceHelper.EFileCreation.New;
+            var mode = append ? (uint)DeviceHelper.EFileCreation.OpenExisting : (uint)DeviceHelper.EFileCreation.CreateAlways;
             var access = hashing ? 0x80000000 | 0x40000000 : 0x40000000;
-            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + destination, (DeviceHelper.EFileAccess)access, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)mode, DeviceHelper.EFileAttributes.None, IntPtr.Zero), true);
+            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + destination, (DeviceHelper.EFileAccess)access, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)mode, (DeviceHelper.EFileAttributes)fileOptions, IntPtr.Zero), true);
             int errorCode = Marshal.GetLastWin32Error();
 
             if (handle.IsInvalid)
@@ -104,9 +104,10 @@ namespace Utilities.FileSystem
             return handle;
         }
 
-        private static SafeFileHandle GetGeneralHandleForLongPaths(string fileName, FileMode fileMode)
+        private static SafeFileHandle GetGeneralHandleForLongPaths(string fileName, FileMode fileMode, FileAccess fileAccess)
         {
-            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + fileName, DeviceHelper.EFileAccess.GenericAll, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)fileMode, DeviceHelper.EFileAttributes.None, IntPtr.Zero), true);
+            var access = (fileAccess.HasFlag(FileAccess.Read) ? DeviceHelper.EFileAccess.GenericRead : 0) | (fileAccess.HasFlag(FileAccess.Write) ? DeviceHelper.EFileAccess.GenericWrite : 0);
+            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + fileName, access, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)fileMode, DeviceHelper.EFileAttributes.None, IntPtr.Zero), true);
             int errorCode = Marshal.GetLastWin32Error();
 
             if (handle.IsInvalid)

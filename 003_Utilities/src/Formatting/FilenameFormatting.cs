@@ -49,7 +49,7 @@ namespace Utilities.Formatting
                 var extension = Path.GetExtension(desiredFileName);
                 var newName = string.IsNullOrEmpty(extension)
                     ? desiredFileName + string.Format(" ({0})", counter)
-                    : desiredFileName.Replace(extension, string.Format(" ({0})", counter));
+                    : desiredFileName.Substring(0, desiredFileName.Length - extension.Length) + string.Format(" ({0})", counter);
 
                 newName += extension;
                 result = Path.Combine(directoryPath, newName);

@@ -12,7 +12,7 @@ namespace Utilities.Formatting
 
             if (input == null) return null;
 
-            for (int i = input.Length - 2; i >= 0; i -= 2)
+            for (int i = input.Length - 2; i >= -1; i -= 2)
             {
                 output += input.Substring(i, 2);
             }

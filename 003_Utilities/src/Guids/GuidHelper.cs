@@ -16,7 +16,7 @@ namespace Utilities.Guids
         public static Guid CombineGuids(Guid guid1, Guid guid2)
         {
             // Hashing guid1 then guid2 means swapping them gives a different result.
-            MD5 md5 = MD5.Create();
+            using MD5 md5 = MD5.Create();
             md5.TransformBlock(guid1.ToByteArray(), 0, 16, null, 0);
             md5.TransformFinalBlock(guid2.ToByteArray(), 0, 16);
             // The 16 hash bytes become 32 hex digits, which the Guid constructor reads as its "N"
@@ -32,7 +32,7 @@ namespace Utilities.Guids
         {
             // An empty array throws IndexOutOfRangeException at the final block; one element
             // hashes just that Guid.
-            MD5 md5 = MD5.Create();
+            using MD5 md5 = MD5.Create();
 
             for (int i = 0; i < guids.Length - 1; i++)
             {

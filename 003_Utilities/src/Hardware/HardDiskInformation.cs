@@ -84,22 +84,25 @@ namespace Utilities.Hardware
             try
             {
                 // Drives
-                ManagementObjectSearcher query1 = new ManagementObjectSearcher("select * from Win32_DiskDrive");
+                using ManagementObjectSearcher query1 = new ManagementObjectSearcher("select * from Win32_DiskDrive");
+                using ManagementObjectCollection drives = query1.Get();
 
                 // Walks disk, then partitions, then logical disks; a disk with no lettered
                 // partition adds nothing, and a disk with several letters adds one entry per
                 // letter.
-                foreach (ManagementObject drive in query1.Get())
+                foreach (ManagementObject drive in drives)
                 {
                     // Partitions
-                    ManagementObjectSearcher query2 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_DiskDriveToDiskPartition", drive.Path.RelativePath));
+                    using ManagementObjectSearcher query2 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_DiskDriveToDiskPartition", drive.Path.RelativePath));
+                    using ManagementObjectCollection partitions = query2.Get();
 
-                    foreach (ManagementObject partition in query2.Get())
+                    foreach (ManagementObject partition in partitions)
                     {
                         // Logical Disks
-                        ManagementObjectSearcher query3 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_LogicalDiskToPartition", partition.Path.RelativePath));
+                        using ManagementObjectSearcher query3 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_LogicalDiskToPartition", partition.Path.RelativePath));
+                        using ManagementObjectCollection logicalDisks = query3.Get();
 
-                        foreach (ManagementObject drive2 in query3.Get())
+                        foreach (ManagementObject drive2 in logicalDisks)
                         {
                             ExtendedDiskInfo edi = new ExtendedDiskInfo();
                             edi.DiskModel = Convert.ToString(drive.Properties["Model"].Value);
@@ -138,7 +141,7 @@ namespace Utilities.Hardware
             // interface always left empty.
             try
             {
-                ManagementObject drive3 = new ManagementObject(@"Win32_LogicalDisk.DeviceID=""" + d1 + @":""");
+                using ManagementObject drive3 = new ManagementObject(@"Win32_LogicalDisk.DeviceID=""" + d1 + @":""");
 
                 edi.Access = (AccessType)Convert.ToUInt32(drive3.Properties["Access"].Value);
                 edi.DriveName = Convert.ToString(drive3.Properties["Name"].Value);

@@ -24,9 +24,9 @@ namespace Utilities.Hardware
 
             try
             {
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher($"SELECT Model, Manufacturer FROM Win32_ComputerSystem");
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher($"SELECT Model, Manufacturer FROM Win32_ComputerSystem");
 
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
                 // If several rows come back, only the last one is kept.
                 foreach (ManagementObject managementObject in managementObjectCollection)
                 {
@@ -42,9 +42,9 @@ namespace Utilities.Hardware
             try
             {
                 // NetConnectionStatus 2 selects adapters that are currently connected.
-                ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher($"SELECT NetConnectionID FROM Win32_NetworkAdapter WHERE NetConnectionStatus = 2");
+                using ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher($"SELECT NetConnectionID FROM Win32_NetworkAdapter WHERE NetConnectionStatus = 2");
 
-                ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
+                using ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
                 foreach (ManagementObject managementObject in managementObjectCollection)
                 {
                     // Creates the object here so Wi-Fi can still be reported when the computer

@@ -27,8 +27,9 @@ namespace Utilities.Http
                 builder.Query = query.ToString();
             else if (query.Count > 0)
             {
-                // In this branch the builder's own query stays in place, so existing parameters
-                // appear both in the URI and in the appended string.
+                // The builder's own query is already in the collection, so it is cleared here and
+                // every parameter is written once, in the appended string.
+                builder.Query = string.Empty;
                 foreach (string key in query)
                     queryString += "&" + key + "=" + query[key];
 

@@ -42,6 +42,7 @@ namespace Utilities.ProcessCommunication
             // Send and the static Recieve add the same suffix, so callers on both sides pass only
             // the bare name.
             m_PipeName = pipeName + "_ArgumentsPipe";
+            m_ConnectionWaitHandle = new ManualResetEvent(false);
             m_Thread = new Thread(new ThreadStart(Main));
             m_Thread.SetApartmentState(ApartmentState.STA);
             m_Thread.Name = pipeName + "_ArgumentsPipeThread";
@@ -130,8 +131,8 @@ namespace Utilities.ProcessCommunication
         {
             m_Started = false;
 
-            // Before the first connection attempt there is no server and no wait handle, so
-            // nothing needs to be released.
+            // Before the first connection attempt there is no server, so nothing needs to be
+            // released.
             if (m_PipeServer != null)
             {
                 // Closing the server first makes the pending BeginWaitForConnection complete. Set
@@ -199,9 +200,9 @@ namespace Utilities.ProcessCommunication
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                // A new event is made for each connection, so a signal left over from an earlier
+                // The one event is reset for each connection, so a signal left over from an earlier
                 // cycle cannot release this wait.
-                m_ConnectionWaitHandle = new ManualResetEvent(false);
+                m_ConnectionWaitHandle.Reset();
                 IAsyncResult result = m_PipeServer.BeginWaitForConnection(new AsyncCallback(WaitForConnectionAsyncCallback), null);
 
                 // Blocks until the callback reports a client or Stop signals the event.

@@ -99,6 +99,8 @@ namespace Utilities.Volumes
                 // and eject IOCTLs.
                 FlushCacheOnDevice(driveLetter, hVolume);
                 CloseDeviceHandle(driveLetter, hVolume);
+                // Cleared, so that a failed reopen leaves finally no closed handle to close again.
+                hVolume = IntPtr.Zero;
 
                 hVolume = CreateDeviceHandle(driveLetter, DeviceHelper.EFileAccess.GenericRead);
 
