@@ -47,8 +47,6 @@ namespace Tests
             return path;
         }
 
-        // U1
-
         [Fact]
         public void AddRangeAndInsertRangeRaiseOneAddEach()
         {
@@ -87,8 +85,6 @@ namespace Tests
             Assert.Equal(NotifyCollectionChangedAction.Reset, events[1].Action);
         }
 
-        // U2
-
         [Fact]
         public void MatchesSearchPatternComparesTheWholePathUnderTheVolumeName()
         {
@@ -111,8 +107,6 @@ namespace Tests
             Assert.False(FileFolderHelper.SearchPatternExistsOnDrive(m_Root, "Backup", @"Backup\Data\Media;Other", out matchedPath));
             Assert.Equal(string.Empty, matchedPath);
         }
-
-        // U3
 
         [Fact]
         public void IndexFolderSizeSumsFilesInTheFolderAndItsSubfolders()
@@ -220,8 +214,6 @@ namespace Tests
             Assert.Equal("file:///media/a%20%5B1%5D.mxf", FileFolderHelper.ConvertToFileUriString("/media/a [1].mxf"));
         }
 
-        // U5
-
         [Fact]
         public void DriveLettersAreFreeWhereNoDriveIsMapped()
         {
@@ -229,8 +221,6 @@ namespace Tests
             Assert.Equal("A:", NetworkPathHelper.GetFirstFreeDriveLetter());
             Assert.Equal(string.Empty, NetworkPathHelper.GetNetworkPath(@"Z:\"));
         }
-
-        // U7
 
         [Fact]
         public void StreamsWriteAndReadBackAFile()
@@ -251,8 +241,6 @@ namespace Tests
 
             Assert.Throws<ArgumentException>(() => StreamHelper.GetInputStream(file, false, true, false, true, 1000));
         }
-
-        // U9
 
         [Fact]
         public void ByteSizesShowAsExplorerShowsThem()
@@ -310,8 +298,6 @@ namespace Tests
             Assert.Equal("1.2.3", new Version(1, 2, 3, 4).ToFriendlyString());
         }
 
-        // U10
-
         [Fact]
         public void CombinedGuidsKeepTheOrderOfTheirParts()
         {
@@ -321,8 +307,6 @@ namespace Tests
             Assert.NotEqual(GuidHelper.CombineGuids(first, second), GuidHelper.CombineGuids(second, first));
         }
 
-        // U11
-
         [Fact]
         public void DiskAndSystemInformationFindNothingWithoutWmi()
         {
@@ -331,8 +315,6 @@ namespace Tests
             Assert.Null(SystemInformation.GetHardWareInformation());
             Assert.Throws<ArgumentNullException>(() => HardDiskInformation.GetExtendedDriveInfo(" ", false));
         }
-
-        // U13
 
         [Fact]
         public async Task GetRequestsAndPostContentCarryTheirParameters()
@@ -375,8 +357,6 @@ namespace Tests
             }
         }
 
-        // U14
-
         public class Clip
         {
             public string Name { get; set; }
@@ -404,8 +384,6 @@ namespace Tests
             Assert.Throws<ArgumentNullException>(() => new PushValue<int>(5, null, newValue => value = newValue));
         }
 
-        // U15
-
         [Fact]
         public void NumbersAreCheckedAndDrawn()
         {
@@ -416,16 +394,12 @@ namespace Tests
             Assert.Equal(3, NumbersHelper.GetRandomNumber(3, 4));
         }
 
-        // U16
-
         [Fact]
         public void OSVersionIsUnknownOnLinux()
         {
             Assert.Equal(OSVersion.UNKNOWN, OSVersionInfo.GetOSVersion());
             Assert.Equal(Environment.OSVersion.Version.Build, OSVersionInfo.GetOSVersionBuild());
         }
-
-        // U17
 
         [Fact]
         public async Task NamedPipePassesValuesBetweenProcesses()
