@@ -13,10 +13,10 @@ namespace Utilities.FileSystem
     public static class StreamHelper
     {
         /// <summary>
-        /// The no-buffering flag is not a member of FileOptions, so it is cast from its raw value
-        /// and OR-ed in.
+        /// The no-buffering flag is not a member of FileOptions, so it is cast from CreateFile's
+        /// flag and OR-ed in.
         /// </summary>
-        private const FileOptions m_FileFlagNoBuffering = (FileOptions)0x20000000;
+        private const FileOptions m_FileFlagNoBuffering = (FileOptions)DeviceHelper.EFileAttributes.NoBuffering;
 
         /// <summary>
         /// Verification and checkpoint reads always bypass the cache and never run asynchronously.
@@ -93,9 +93,9 @@ namespace Utilities.FileSystem
 
         private static SafeFileHandle GetWriteHandleForLongPaths(string destination, FileOptions fileOptions, bool hashing, bool append = false)
         {
-            var mode = append ? (uint)DeviceHelper.EFileCreation.OpenExisting : (uint)DeviceHelper.EFileCreation.CreateAlways;
-            var access = hashing ? 0x80000000 | 0x40000000 : 0x40000000;
-            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + destination, (DeviceHelper.EFileAccess)access, DeviceHelper.EFileShare.None, IntPtr.Zero, (DeviceHelper.EFileCreation)mode, (DeviceHelper.EFileAttributes)fileOptions, IntPtr.Zero), true);
+            var mode = append ? DeviceHelper.EFileCreation.OpenExisting : DeviceHelper.EFileCreation.CreateAlways;
+            var access = hashing ? DeviceHelper.EFileAccess.GenericRead | DeviceHelper.EFileAccess.GenericWrite : DeviceHelper.EFileAccess.GenericWrite;
+            var handle = new SafeFileHandle(DeviceHelper.CreateFile(@"\\?\" + destination, access, DeviceHelper.EFileShare.None, IntPtr.Zero, mode, (DeviceHelper.EFileAttributes)fileOptions, IntPtr.Zero), true);
             int errorCode = Marshal.GetLastWin32Error();
 
             if (handle.IsInvalid)
