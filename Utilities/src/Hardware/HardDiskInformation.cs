@@ -50,7 +50,7 @@ namespace Utilities.Hardware
             // if passed or nothing found, get it from system
             if (extendedDriveInfo == null)
             {
-                // if passed, to refresh m_EDList
+                // if passed, to refresh m_ExtendedDriveInfoList
                 m_ExtendedDriveInfoList = HardDiskInformation.GetExtendedDriveInfos();
 
                 // try to find
@@ -84,8 +84,8 @@ namespace Utilities.Hardware
             try
             {
                 // Drives
-                using ManagementObjectSearcher query1 = new ManagementObjectSearcher("select * from Win32_DiskDrive");
-                using ManagementObjectCollection drives = query1.Get();
+                using ManagementObjectSearcher diskDriveQuery = new ManagementObjectSearcher("select * from Win32_DiskDrive");
+                using ManagementObjectCollection drives = diskDriveQuery.Get();
 
                 // Walks disk, then partitions, then logical disks; a disk with no lettered
                 // partition adds nothing, and a disk with several letters adds one entry per
@@ -93,26 +93,26 @@ namespace Utilities.Hardware
                 foreach (ManagementObject drive in drives)
                 {
                     // Partitions
-                    using ManagementObjectSearcher query2 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_DiskDriveToDiskPartition", drive.Path.RelativePath));
-                    using ManagementObjectCollection partitions = query2.Get();
+                    using ManagementObjectSearcher partitionQuery = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_DiskDriveToDiskPartition", drive.Path.RelativePath));
+                    using ManagementObjectCollection partitions = partitionQuery.Get();
 
                     foreach (ManagementObject partition in partitions)
                     {
                         // Logical Disks
-                        using ManagementObjectSearcher query3 = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_LogicalDiskToPartition", partition.Path.RelativePath));
-                        using ManagementObjectCollection logicalDisks = query3.Get();
+                        using ManagementObjectSearcher logicalDiskQuery = new ManagementObjectSearcher(string.Format("associators of {{{0}}} where AssocClass = Win32_LogicalDiskToPartition", partition.Path.RelativePath));
+                        using ManagementObjectCollection logicalDisks = logicalDiskQuery.Get();
 
-                        foreach (ManagementObject drive2 in logicalDisks)
+                        foreach (ManagementObject logicalDisk in logicalDisks)
                         {
                             ExtendedDiskInfo edi = new ExtendedDiskInfo();
                             edi.DiskModel = Convert.ToString(drive.Properties["Model"].Value);
                             edi.DiskInterface = Convert.ToString(drive.Properties["InterfaceType"].Value);
                             // Access is cast straight from the WMI number; a missing value
                             // converts to 0.
-                            edi.Access = (AccessType)Convert.ToUInt32(drive2.Properties["Access"].Value);
-                            edi.DriveName = Convert.ToString(drive2.Properties["Name"].Value);
-                            edi.FileSystem = Convert.ToString(drive2.Properties["FileSystem"].Value);
-                            edi.VolumeSerial = Convert.ToString(drive2.Properties["VolumeSerialNumber"].Value);
+                            edi.Access = (AccessType)Convert.ToUInt32(logicalDisk.Properties["Access"].Value);
+                            edi.DriveName = Convert.ToString(logicalDisk.Properties["Name"].Value);
+                            edi.FileSystem = Convert.ToString(logicalDisk.Properties["FileSystem"].Value);
+                            edi.VolumeSerial = Convert.ToString(logicalDisk.Properties["VolumeSerialNumber"].Value);
 
                             driveList.Add(edi);
                         }
@@ -135,20 +135,20 @@ namespace Utilities.Hardware
         {
             ExtendedDiskInfo edi = new ExtendedDiskInfo();
             // Reduces input such as 'E:\' or 'E:' to 'E' before rebuilding 'E:' for the WMI key.
-            var d1 = driveLetter.TrimEnd('\\').TrimEnd(':');
+            var letter = driveLetter.TrimEnd('\\').TrimEnd(':');
 
             // On failure the partly filled object is still returned, never null, with model and
             // interface always left empty.
             try
             {
-                using ManagementObject drive3 = new ManagementObject(@"Win32_LogicalDisk.DeviceID=""" + d1 + @":""");
+                using ManagementObject logicalDisk = new ManagementObject(@"Win32_LogicalDisk.DeviceID=""" + letter + @":""");
 
-                edi.Access = (AccessType)Convert.ToUInt32(drive3.Properties["Access"].Value);
-                edi.DriveName = Convert.ToString(drive3.Properties["Name"].Value);
-                edi.FileSystem = Convert.ToString(drive3.Properties["FileSystem"].Value);
-                edi.VolumeSerial = Convert.ToString(drive3.Properties["VolumeSerialNumber"].Value);
+                edi.Access = (AccessType)Convert.ToUInt32(logicalDisk.Properties["Access"].Value);
+                edi.DriveName = Convert.ToString(logicalDisk.Properties["Name"].Value);
+                edi.FileSystem = Convert.ToString(logicalDisk.Properties["FileSystem"].Value);
+                edi.VolumeSerial = Convert.ToString(logicalDisk.Properties["VolumeSerialNumber"].Value);
             }
-            catch (Exception ex) { m_Logger.Error($"Exception on getting Extended DriveInfo for {d1}:\\\\, Message: {ex.Message}"); }
+            catch (Exception ex) { m_Logger.Error($"Exception on getting Extended DriveInfo for {letter}:\\\\, Message: {ex.Message}"); }
 
             return edi;
         }
