@@ -52,7 +52,7 @@ namespace Settings
         /// --------------------------------------------------------------------------------------------
         /// <inheritdoc />
         /// --------------------------------------------------------------------------------------------
-        public override void SetValue<T>(T beta)
+        public override void SetValue<T>(T newValue)
         {
             throw new NotImplementedException("This type can only be set hard coded");
         }

@@ -184,9 +184,9 @@ namespace Settings
         /// Null is checked first. For bool it never fires; for a reference T it throws
         /// ArgumentNullException.
         /// </summary>
-        protected void ValidateIsBoolean<T>(T genericType)
+        protected void ValidateIsBoolean<T>(T value)
         {
-            ValidateNotNull(genericType);
+            ValidateNotNull(value);
 
             ValidateIsBoolean<T>();
         }
@@ -207,9 +207,9 @@ namespace Settings
             }
         }
 
-        protected void ValidateIsString<T>(T genericType)
+        protected void ValidateIsString<T>(T value)
         {
-            ValidateNotNull(genericType);
+            ValidateNotNull(value);
 
             ValidateIsString<T>();
         }
@@ -230,15 +230,15 @@ namespace Settings
             throw new ArgumentException(message);
         }
 
-        protected void ValidateNotNull<T>(T genericType)
+        protected void ValidateNotNull<T>(T value)
         {
-            if (genericType == null)
+            if (value == null)
             {
                 throw new ArgumentNullException("The provided type is null");
             }
         }
 
-        protected void ValidateIsEnum<T>(T genericType)
+        protected void ValidateIsEnum<T>(T value)
         {
             if (!typeof(T).IsEnum)
             {
