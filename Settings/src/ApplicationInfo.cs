@@ -56,7 +56,7 @@ namespace Settings
                 assembly = Assembly.GetCallingAssembly();
             }
 
-            m_Logger.DebugFormat(string.Format("Using Assembly: {0} for version information", assembly.GetName()));
+            m_Logger.DebugFormat("Using Assembly: {0} for version information", assembly.GetName());
 
             return assembly;
         }

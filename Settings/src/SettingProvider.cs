@@ -104,14 +104,14 @@ namespace Settings
 
             // Matching ignores case under the current culture, and the first match in registration
             // order wins.
-            var tmpSetting = Settings.FirstOrDefault(x => x.SettingName.Equals(settingName, StringComparison.CurrentCultureIgnoreCase));
+            var setting = Settings.FirstOrDefault(x => x.SettingName.Equals(settingName, StringComparison.CurrentCultureIgnoreCase));
 
-            if (tmpSetting == null)
+            if (setting == null)
             {
                 throw new ArgumentException("The provided setting name '" + settingName + "' does not exist");
             }
 
-            return tmpSetting;
+            return setting;
         }
 
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
@@ -140,9 +140,7 @@ namespace Settings
                             ? " - β"
                             : string.Empty;
 
-                    var buildNumber = (m_ApplicationVersion.Revision).ToString();
-
-                    GetSetting(nameof(BuildVersion)).SetValue(string.Format("{0} ({1}){2}", m_ApplicationVersion.ToFriendlyString(false), buildNumber, releaseTypeString));
+                    GetSetting(nameof(BuildVersion)).SetValue(string.Format("{0} ({1}){2}", m_ApplicationVersion.ToFriendlyString(false), m_ApplicationVersion.Revision, releaseTypeString));
                 }
 
                 return m_ApplicationVersion;
