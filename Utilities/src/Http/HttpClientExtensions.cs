@@ -5,18 +5,16 @@ namespace Utilities.Http
 {
     public static class HttpClientExtensions
     {
-        public static async Task<HttpResponseMessage> PatchAsync(this HttpClient client, string requestUri, HttpContent iContent)
+        public static async Task<HttpResponseMessage> PatchAsync(this HttpClient client, string requestUri, HttpContent content)
         {
             // HttpMethod has no built-in PATCH member, so the method is created from its name.
             var method = new HttpMethod("PATCH");
             var request = new HttpRequestMessage(method, requestUri)
             {
-                Content = iContent
+                Content = content
             };
 
-            HttpResponseMessage response = await client.SendAsync(request);
-
-            return response;
+            return await client.SendAsync(request);
         }
     }
 }
