@@ -465,7 +465,7 @@ namespace Utilities.FileSystem
             {
                 // Any attribute read that succeeds counts as existing. An
                 // UnauthorizedAccessException is not caught and reaches the caller.
-                FileAttributes attr = File.GetAttributes(path);
+                File.GetAttributes(path);
                 exists = true;
             }
             catch (DirectoryNotFoundException)

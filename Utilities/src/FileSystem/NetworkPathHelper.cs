@@ -146,7 +146,7 @@ namespace Utilities.FileSystem
             {
                 // GetLogicalDrives returns names like "Z:\", so driveLetter must be given as "Z:".
                 // Any drive type counts, not only network drives.
-                if (driveLetter + "\\" == drives[i].ToString()) return true;
+                if (driveLetter + "\\" == drives[i]) return true;
             }
             return false;
         }

@@ -51,7 +51,7 @@ namespace Utilities.FileSystem
 
                     recycleBinInfo.cbSize = Marshal.SizeOf(typeof(SHQUERYRBINFO_x64));
 
-                    var hr = SHQueryRecycleBin_x64(driveLetter, ref recycleBinInfo);
+                    SHQueryRecycleBin_x64(driveLetter, ref recycleBinInfo);
                     // The HRESULT is not checked, so on failure this returns whatever the struct
                     // holds, normally 0. Exceptions also yield 0.
                     return recycleBinInfo.i64Size;
@@ -62,7 +62,7 @@ namespace Utilities.FileSystem
 
                     recycleBinInfo.cbSize = Marshal.SizeOf(typeof(SHQUERYRBINFO_x86));
 
-                    var hr = SHQueryRecycleBin_x86(driveLetter, ref recycleBinInfo);
+                    SHQueryRecycleBin_x86(driveLetter, ref recycleBinInfo);
                     return recycleBinInfo.i64Size;
                 }
             }

@@ -89,15 +89,15 @@ namespace Utilities.ProcessCommunication
             }
         }
 
-        private static T Recieve(NamedPipeServerStream nps)
+        private static T Recieve(NamedPipeServerStream pipeServer)
         {
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                nps.WaitForConnection();
+                pipeServer.WaitForConnection();
                 // DTDs are prohibited and no resolver is set, so the incoming XML cannot pull in
                 // external entities.
-                object obj = serializer.Deserialize(XmlReader.Create(nps, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }));
+                object obj = serializer.Deserialize(XmlReader.Create(pipeServer, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }));
                 // A payload that deserializes to some other type also yields default(T).
                 if (obj is T)
                     return (T)obj;
@@ -203,7 +203,7 @@ namespace Utilities.ProcessCommunication
                 // The one event is reset for each connection, so a signal left over from an earlier
                 // cycle cannot release this wait.
                 m_ConnectionWaitHandle.Reset();
-                IAsyncResult result = m_PipeServer.BeginWaitForConnection(new AsyncCallback(WaitForConnectionAsyncCallback), null);
+                m_PipeServer.BeginWaitForConnection(new AsyncCallback(WaitForConnectionAsyncCallback), null);
 
                 // Blocks until the callback reports a client or Stop signals the event.
                 m_ConnectionWaitHandle.WaitOne();
