@@ -167,7 +167,7 @@ namespace Utilities.ProcessCommunication
                 try
                 {
                     using (NamedPipeServerStream pipeServer = m_PipeServer =
-                        new NamedPipeServerStream(m_PipeName, PipeDirection.In, -1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+                        new NamedPipeServerStream(m_PipeName, PipeDirection.In, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
                     {
                         T t = Recieve();
 
